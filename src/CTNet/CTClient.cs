@@ -218,7 +218,7 @@ namespace CTNet
         public void SetVscodeFocus()
         {
             // Get window title we are looking for.
-            string vscodeName = workFolder.Substring(workFolder.LastIndexOf('\\') + 1);
+            string vscodeName = workFolder.Substring(workFolder.LastIndexOf(Path.DirectorySeparatorChar) + 1);
             // Must match the editor title exactly, e.g. work file "a.txt" in "C:\w\proj" gives
             // "a.txt - proj - Visual Studio Code".
             string vscodeTitle = string.Format("{0} - {1} - Visual Studio Code", workFile, vscodeName);
