@@ -169,6 +169,10 @@ namespace CTNet
                     client = new Socket(ipAddress.AddressFamily,
                         SocketType.Stream, ProtocolType.Tcp);
 
+                    // Reset so signals left from an earlier connection cannot end the waits below.
+                    connectDone.Reset();
+                    sendMsgDone.Reset();
+
                     client.BeginConnect(remoteEP,
                         new AsyncCallback(ConnectCallback), client);
 
