@@ -165,6 +165,16 @@ namespace Tests
         }
 
         [Fact]
+        public void LargeBoxSelectionsArriveWhole()
+        {
+            StartBoxSelections();
+
+            string data = new string('7', 20001);
+            server.Type("BoxSelCBC " + data);
+            Assert.Equal(data, NextEvent().eventMsg);
+        }
+
+        [Fact]
         public void SetVscodeFocusFocusesTheEditorWindow()
         {
             IntPtr editor = WinUtils.FindWindowsWithText("work.txt - proj - Visual Studio Code").Single();
@@ -208,15 +218,5 @@ namespace Tests
 
         [DllImport("libX11")]
         private static extern int XSync(IntPtr display, bool discard);
-
-        [Fact]
-        public void LargeBoxSelectionsArriveWhole()
-        {
-            StartBoxSelections();
-
-            string data = new string('7', 20001);
-            server.Type("BoxSelCBC " + data);
-            Assert.Equal(data, NextEvent().eventMsg);
-        }
     }
 }
