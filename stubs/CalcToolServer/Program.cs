@@ -17,7 +17,7 @@ namespace CalcToolServer
     {
         private static readonly object sendLock = new object();
         // The latest client; typed lines go to it.
-        private static NetworkStream lastClient = null;
+        private static volatile NetworkStream lastClient = null;
         // Calc Helper's file as a full path, or null while Calc Helper is not connected.
         private static string helperFile = null;
 
@@ -61,10 +61,7 @@ namespace CalcToolServer
         private static void ServeClient(TcpClient client)
         {
             NetworkStream stream = client.GetStream();
-            lock (sendLock)
-            {
-                lastClient = stream;
-            }
+            lastClient = stream;
             Console.WriteLine("Client connected");
 
             // BinaryReader reads the 4-byte length little-endian, as CTClient writes it.
