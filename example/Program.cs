@@ -4,9 +4,7 @@ using CTNet;
 
 namespace Example
 {
-    /// <summary>
-    /// Drives CTClient and CalcHelperBoxSelMsg with typed commands, as a Check Box Control would.
-    /// </summary>
+    // Drives CTClient and CalcHelperBoxSelMsg with typed commands, as a Check Box Control would.
     static class Program
     {
         [STAThread]

@@ -2,16 +2,17 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using System.Threading;
 using CTNet;
 using WindowsUtilities;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// Each test connects a CTClient made from GetPortFileInfo of the server's work file.
-    /// </summary>
+    // Each test connects a CTClient made from GetPortFileInfo of the server's work file.
     [Collection("CalcToolServer")]
     public class CTClientTests : IDisposable
     {
@@ -56,9 +57,7 @@ namespace Tests
             Assert.False(client.IsConnected());
         }
 
-        /// <summary>
-        /// Asks for box selections and takes the connected and boxSelAck events.
-        /// </summary>
+        // Asks for box selections and takes the connected and boxSelAck events.
         private void StartBoxSelections()
         {
             Assert.Equal(ctEvent.connected, NextEvent().eventType);
@@ -71,6 +70,9 @@ namespace Tests
         public void BoxSelectionsOfTheClientsFileRaiseBoxSel()
         {
             StartBoxSelections();
+            // A second request finds the first one's read still armed.
+            client.BoxSelRequest();
+            Assert.Equal(ctEvent.boxSelAck, NextEvent().eventType);
 
             server.Type("BoxSelCBC 3,5");
             CtClientArgs boxSel = NextEvent();
@@ -146,20 +148,32 @@ namespace Tests
             Assert.Equal("CTClient-AsyncReadCallback():", server.NextMessageBox());
         }
 
-        [Fact]
-        public void UnreadablePortFileFailsToConnect()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void StartClientFailsToConnect(bool portRefused)
         {
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, ".calctools"), "no port");
+            // A port free a moment ago refuses the connect.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            listener.Stop();
+            File.WriteAllText(Path.Combine(folder, ".calctools"), portRefused ? ((IPEndPoint)listener.LocalEndpoint).Port.ToString() : "no port");
             VSCFileInfo info = new VSCFileInfo();
             Assert.True(info.GetPortFileInfo(Path.Combine(folder, "a.txt")));
             CTClient failing = new CTClient(info);
             failing.CtClientEvent += (sender, e) => events.Add(e);
             Assert.Equal(ctEvent.connected, NextEvent().eventType);
+            // Its socket replaces this test's connection, so that one is closed first.
+            client.StopClient();
 
-            failing.StartClient();
+            Thread start = new Thread(failing.StartClient) { IsBackground = true };
+            start.Start();
+            Assert.True(start.Join(20000));
             Directory.Delete(folder, true);
+            if (portRefused)
+                Assert.Equal("CTClient-ConnectCallback():", server.NextMessageBox());
             Assert.Equal("Calc Tool Server Connection Error:", server.NextMessageBox());
             Assert.Equal(ctEvent.connectFail, NextEvent().eventType);
         }
@@ -178,6 +192,7 @@ namespace Tests
         public void SetVscodeFocusFocusesTheEditorWindow()
         {
             IntPtr editor = WinUtils.FindWindowsWithText("work.txt - proj - Visual Studio Code").Single();
+            Assert.Empty(WinUtils.FindWindowsWithText("work.txt - proj"));
             IntPtr display = XOpenDisplay(IntPtr.Zero);
             // Focus the root first, so the focus read back can only come from SetVscodeFocus.
             XSetInputFocus(display, PointerRoot, RevertToPointerRoot, IntPtr.Zero);

@@ -15,10 +15,8 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// Runs the Calc Tool Server stand-in for a work file in a fresh folder, types lines into it
-    /// and reads back what it prints.
-    /// </summary>
+    // Runs the Calc Tool Server stand-in for a work file in a fresh folder, types lines into it and
+    // reads back what it prints.
     public sealed class CalcToolServerFixture : IDisposable
     {
         public readonly string WorkFile;
@@ -51,19 +49,14 @@ namespace Tests
             server.StandardInput.Flush();
         }
 
-        /// <summary>
-        /// Connects Calc Helper to the file, or disconnects it for null, and waits until the
-        /// server has done so.
-        /// </summary>
+        // Connects Calc Helper to the file, or disconnects it for null.
         public void ConnectHelper(string file)
         {
             Type(file == null ? "helper" : "helper " + file);
             Expect("Calc Helper");
         }
 
-        /// <summary>
-        /// Waits for the server to print a line starting with the text, passing over the others.
-        /// </summary>
+        // Waits for the server to print a line starting with the text, passing over the others.
         public string Expect(string start)
         {
             string line;
@@ -75,9 +68,6 @@ namespace Tests
             throw new TimeoutException("The server did not print: " + start);
         }
 
-        /// <summary>
-        /// Waits for the server to receive a message with the command.
-        /// </summary>
         public CTMessage Received(string command)
         {
             return JsonConvert.DeserializeObject<CTMessage>(Expect("received: {\"hWnd\":0,\"Id\":\"CBC\",\"Command\":\"" + command + "\"").Substring("received: ".Length));
@@ -90,10 +80,8 @@ namespace Tests
             Directory.Delete(Path.GetDirectoryName(Path.GetDirectoryName(WorkFile)), true);
         }
 
-        /// <summary>
-        /// Closes every form that opens while this collection runs (CTClient's message boxes), so
-        /// no test hangs on one, and keeps its caption.
-        /// </summary>
+        // Closes every form that opens while this collection runs (CTClient's message boxes), so no
+        // test hangs on one, and keeps its caption.
         private void CloseMessageBoxes()
         {
             HashSet<Form> closed = new HashSet<Form>();
@@ -118,9 +106,7 @@ namespace Tests
             }
         }
 
-        /// <summary>
-        /// The caption of the next message box shown, or null when none is shown in 10 s.
-        /// </summary>
+        // The caption of the next message box shown, or null when none is shown in 10 s.
         public string NextMessageBox()
         {
             string caption;
@@ -128,9 +114,6 @@ namespace Tests
             return caption;
         }
 
-        /// <summary>
-        /// Forgets the message boxes shown so far.
-        /// </summary>
         public void ForgetMessageBoxes()
         {
             string caption;

@@ -52,6 +52,8 @@ namespace CTNet
         private static string portFile = null;
         private static IntPtr _hWnd = IntPtr.Zero;
         private static CTMessage gMsg = new CTMessage();
+        // The socket with a framed read armed, or null.
+        private static Socket receiveSkt = null;
 
         public string vscFile = null;
         public string vscFileNameNoExt = null;
@@ -135,12 +137,13 @@ namespace CTNet
                         // Shutdown throws if the socket is already broken; the exception is
                         // discarded so closing never fails.
                         client.Shutdown(SocketShutdown.Both);
-                        client.Close();
                     }
                     catch
                     {
                     }
                 }
+                // Closed even when Shutdown threw or the socket was no longer connected.
+                client.Close();
             }
         }
 
@@ -176,8 +179,8 @@ namespace CTNet
                     client.BeginConnect(remoteEP,
                         new AsyncCallback(ConnectCallback), client);
 
-                    // Waits with no timeout; if ConnectCallback fails it never sets connectDone
-                    // and this call blocks for good.
+                    // ConnectCallback sets connectDone on failure too; the Connect send then
+                    // times out below.
                     connectDone.WaitOne();
 
                     // Send Connect Message.
@@ -343,14 +346,14 @@ namespace CTNet
         {
             bool bException = false;
 
-            // sendMsgDone is not reset before this send, so a signal left from an earlier send
-            // passes the wait below immediately. If the client is not connected nothing is sent
-            // and the wait can still pass on an old signal.
+            // Reset so a signal left from an earlier send cannot pass the wait below; if the
+            // client is not connected nothing is sent and the wait times out.
+            sendMsgDone.Reset();
             SendMessage(boxesAddDel);
             if (sendMsgDone.WaitOne(5000))
             {
                 receiveMsgDone.Reset();
-                // A null client only skips the receive, so the 5 s wait then times out.
+                // A read already armed by a box selection takes the reply instead.
                 ReceiveAsync(client);
 
                 if (receiveMsgDone.WaitOne(5000))
@@ -482,7 +485,7 @@ namespace CTNet
             }
             catch (Exception e)
             {
-                // On failure connectDone is never set.
+                connectDone.Set();
                 MessageBox.Show(e.ToString(), "CTClient-ConnectCallback():", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -493,7 +496,9 @@ namespace CTNet
         /// </summary>
         public void ReceiveAsync(Socket skt)
         {
-            if (skt != null && skt.Connected)
+            // A read already armed on this socket takes the next message; a second read would
+            // split the stream's bytes between the two.
+            if (skt != null && skt.Connected && Interlocked.Exchange(ref receiveSkt, skt) != skt)
             {
                 InitStateObject state = new InitStateObject();
                 state.workSocket = skt;
@@ -506,6 +511,7 @@ namespace CTNet
                 }
                 catch
                 {
+                    Interlocked.CompareExchange(ref receiveSkt, null, skt);
                 }
             }
         }
@@ -519,9 +525,15 @@ namespace CTNet
 
                 // Read first 4 bytes of buffer to protocol
                 int read = client.EndReceive(ar);
-                // Expects all 4 length bytes in one read; a shorter read is treated as an error.
-                // Errors here drop the frame silently and no further receive is posted.
-                if (read != 4)
+                // The 4 length bytes may come in more than one read; a read of 0 means the peer
+                // closed. Errors here drop the frame silently and no further receive is posted.
+                lenState.lenRead += read;
+                if (read > 0 && lenState.lenRead < 4)
+                {
+                    client.BeginReceive(lenState.LenBuffer, lenState.lenRead, 4 - lenState.lenRead, 0, new AsyncCallback(InitAsyncReadCallback), lenState);
+                    return;
+                }
+                if (lenState.lenRead != 4)
                     throw new Exception();
 
                 // Get length of buffer to read
@@ -540,6 +552,7 @@ namespace CTNet
             }
             catch
             {
+                Interlocked.CompareExchange(ref receiveSkt, null, ((InitStateObject)ar.AsyncState).workSocket);
             }
         }
 
@@ -553,43 +566,53 @@ namespace CTNet
             StateObject state = (StateObject)ar.AsyncState;
             Socket client = state.workSocket;
 
-            int read = client.EndReceive(ar);
-            // A read of 0 means the peer closed; the partial message is dropped and no receive is
-            // re-armed.
-            if (read > 0)
+            try
             {
-                state.BufStream.Write(state.buffer, 0, read);
-
-                state.toReceive -= read;
-                if (state.toReceive > 0)
+                int read = client.EndReceive(ar);
+                // A read of 0 means the peer closed; the partial message is dropped and no receive is
+                // re-armed.
+                if (read > 0)
                 {
-                    // Since we are reading into "buffer" we need to clear the old data.
-                    Array.Clear(state.buffer, 0, state.buffer.Length);
+                    state.BufStream.Write(state.buffer, 0, read);
 
-                    // Not all of the message has been read, get more.
-                    client.BeginReceive(state.buffer, 0, Math.Min(state.buffer.Length, state.toReceive), 0, new AsyncCallback(AsyncReadCallback), state);
+                    state.toReceive -= read;
+                    if (state.toReceive > 0)
+                    {
+                        // Since we are reading into "buffer" we need to clear the old data.
+                        Array.Clear(state.buffer, 0, state.buffer.Length);
+
+                        // Not all of the message has been read, get more.
+                        client.BeginReceive(state.buffer, 0, Math.Min(state.buffer.Length, state.toReceive), 0, new AsyncCallback(AsyncReadCallback), state);
+                    }
+                    else
+                    {
+                        // Move back to start (beginning) of memory stream.
+                        state.BufStream.Position = 0;
+
+                        // Get the data and convert to byte array.
+                        byte[] jsonMsg = state.BufStream.ToArray();
+
+                        // Convert to ASCII encoded string.
+                        string jsonMsgStr = System.Text.Encoding.ASCII.GetString(jsonMsg);
+
+                        // ToArray already copied the bytes, so closing the stream here is harmless.
+                        state.BufStream.Close();
+
+                        // DeSerialize JSON into CTMessage.
+                        state.message = JsonConvert.DeserializeObject<CTMessage>(jsonMsgStr);
+
+                        // Runs on the socket callback thread, so message boxes and events raised from
+                        // here do not run on the UI thread. The read has ended, so it may arm the next.
+                        Interlocked.CompareExchange(ref receiveSkt, null, client);
+                        ProcessMessage(client, state.message);
+                    }
                 }
-                else
-                {
-                    // Move back to start (beginning) of memory stream.
-                    state.BufStream.Position = 0;
-
-                    // Get the data and convert to byte array.
-                    byte[] jsonMsg = state.BufStream.ToArray();
-
-                    // Convert to ASCII encoded string.
-                    string jsonMsgStr = System.Text.Encoding.ASCII.GetString(jsonMsg);
-
-                    // ToArray already copied the bytes, so closing the stream here is harmless.
-                    state.BufStream.Close();
-
-                    // DeSerialize JSON into CTMessage.
-                    state.message = JsonConvert.DeserializeObject<CTMessage>(jsonMsgStr);
-
-                    // Runs on the socket callback thread, so message boxes and events raised from
-                    // here do not run on the UI thread.
-                    ProcessMessage(client, state.message);
-                }
+            }
+            catch (Exception e)
+            {
+                // A reset connection or a bad message ends this read without ending the program.
+                Interlocked.CompareExchange(ref receiveSkt, null, client);
+                Console.WriteLine(e.ToString());
             }
         }
 

@@ -9,5 +9,6 @@ namespace CTNet
     {
         public Socket workSocket = null;
         public byte[] LenBuffer = new byte[4];
+        public int lenRead = 0;
     }
 }
