@@ -85,7 +85,7 @@ namespace CTNet
         {
             // Stored as a lower-cased full path so it compares equal to the lower-cased full path
             // in incoming "BoxSelCBC" messages.
-            vscFile = Path.GetFullPath(vscFileInfo.vscFileTmp).ToLower(); ;
+            vscFile = Path.GetFullPath(vscFileInfo.vscFileTmp).ToLower();
             workFolder = vscFileInfo.workFolderTmp;
             workFile = vscFileInfo.workFileTmp;
             portFile = vscFileInfo.portFileTmp;
