@@ -302,7 +302,7 @@ namespace CTNet
         /// </summary>
         public void BoxSelRequest()
         {
-            string Exception = "";
+            string timeoutMsg = "";
             bool bException = false;
 
             if (client != null && client.Connected)
@@ -322,13 +322,13 @@ namespace CTNet
                     if (!receiveMsgDone.WaitOne(5000))
                     {
                         bException = true;
-                        Exception = "receiveMsgDone timeout";
+                        timeoutMsg = "receiveMsgDone timeout";
                     }
                 }
                 else
                 {
                     bException = true;
-                    Exception = "sendMsgDone timeout";
+                    timeoutMsg = "sendMsgDone timeout";
                 }
 
                 if (bException)
@@ -336,7 +336,7 @@ namespace CTNet
                     MessageBox.Show("  The message asking Calc Helper for check box selections\n  has timed out.\n\n  Make sure Calc Helper is running and the Visual Studio\n  Code icon is colored GREEN.",
                         "Box Selection Request Timeout Error:", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-                    MessageBox.Show(string.Format("Timeout manual reset: {0}", Exception),
+                    MessageBox.Show(string.Format("Timeout manual reset: {0}", timeoutMsg),
                         "Message Timeout Error:", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
             }
