@@ -424,7 +424,7 @@ namespace CTNet
 
                 // Only one BeginSend is issued; EndSend's byte count is logged and not checked
                 // against buffer.Length.
-                client.BeginSend(buffer, 0, buffer.Length, 0, new AsyncCallback(SendCallback), client);
+                client.BeginSend(buffer, 0, buffer.Length, SocketFlags.None, new AsyncCallback(SendCallback), client);
             }
         }
 
@@ -507,7 +507,7 @@ namespace CTNet
                 {
                     // A failure to begin reading is swallowed, so the caller only notices through
                     // its wait timing out.
-                    skt.BeginReceive(state.LenBuffer, 0, state.LenBuffer.Length, 0, new AsyncCallback(InitAsyncReadCallback), state);
+                    skt.BeginReceive(state.LenBuffer, 0, state.LenBuffer.Length, SocketFlags.None, new AsyncCallback(InitAsyncReadCallback), state);
                 }
                 catch
                 {
@@ -530,7 +530,7 @@ namespace CTNet
                 lenState.lenRead += read;
                 if (read > 0 && lenState.lenRead < 4)
                 {
-                    client.BeginReceive(lenState.LenBuffer, lenState.lenRead, 4 - lenState.lenRead, 0, new AsyncCallback(InitAsyncReadCallback), lenState);
+                    client.BeginReceive(lenState.LenBuffer, lenState.lenRead, 4 - lenState.lenRead, SocketFlags.None, new AsyncCallback(InitAsyncReadCallback), lenState);
                     return;
                 }
                 if (lenState.lenRead != 4)
@@ -548,7 +548,7 @@ namespace CTNet
                 state.toReceive = length;
 
                 // Create callbacks to read the message, but do NOT read the length.
-                client.BeginReceive(state.buffer, 0, state.buffer.Length, 0, new AsyncCallback(AsyncReadCallback), state);
+                client.BeginReceive(state.buffer, 0, state.buffer.Length, SocketFlags.None, new AsyncCallback(AsyncReadCallback), state);
             }
             catch
             {
@@ -582,7 +582,7 @@ namespace CTNet
                         Array.Clear(state.buffer, 0, state.buffer.Length);
 
                         // Not all of the message has been read, get more.
-                        client.BeginReceive(state.buffer, 0, Math.Min(state.buffer.Length, state.toReceive), 0, new AsyncCallback(AsyncReadCallback), state);
+                        client.BeginReceive(state.buffer, 0, Math.Min(state.buffer.Length, state.toReceive), SocketFlags.None, new AsyncCallback(AsyncReadCallback), state);
                     }
                     else
                     {
