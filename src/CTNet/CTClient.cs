@@ -528,12 +528,12 @@ namespace CTNet
                 // The 4 length bytes may come in more than one read; a read of 0 means the peer
                 // closed. Errors here drop the frame silently and no further receive is posted.
                 lenState.lenRead += read;
-                if (read > 0 && lenState.lenRead < 4)
+                if (read > 0 && lenState.lenRead < lenState.LenBuffer.Length)
                 {
-                    client.BeginReceive(lenState.LenBuffer, lenState.lenRead, 4 - lenState.lenRead, SocketFlags.None, new AsyncCallback(InitAsyncReadCallback), lenState);
+                    client.BeginReceive(lenState.LenBuffer, lenState.lenRead, lenState.LenBuffer.Length - lenState.lenRead, SocketFlags.None, new AsyncCallback(InitAsyncReadCallback), lenState);
                     return;
                 }
-                if (lenState.lenRead != 4)
+                if (lenState.lenRead != lenState.LenBuffer.Length)
                     throw new Exception();
 
                 // Get length of buffer to read
